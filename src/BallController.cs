@@ -371,14 +371,11 @@ public class BallController : MonoBehaviour
                     DetectionBody(other);
                 }
 
-                if (other.name.Contains("Leg"))
+                if (other.name.Contains("Leg") && !other.name.Contains("BottomLeg"))
                 {
                     DetectionLeg(other);
                 }
 
-                // A collider whose name contains "BottomLeg" also contains "Leg", so DetectionLeg
-                // runs first and DetectionBottomLeg then overwrites the velocity and rotation and
-                // fires the events and sound a second time.
                 if (other.name.Contains("BottomLeg"))
                 {
                     DetectionBottomLeg(other);

@@ -41,9 +41,9 @@ public class EnemyMoveZombie : Bot {
             anim.state.SetAnimation(0, speed > 2 ? "ZombieRun" : life == 2 ? "ZombieWalkBox" : "ZombieWalk", true);
         };
         
-        // A zombie spawned during a freeze shows the frozen overlay straight away, but speedScale
-        // is not reset to 0 here.
+        // A zombie spawned during a freeze shows the frozen overlay and stands still straight away.
         if (isFreeze) {
+            speedScale = 0;
             freezeBuffAnim.gameObject.SetActive(true);
             freezeBuffAnim.state.GetCurrent(0).TrackTime = 0.7f;
             coll.size = new Vector2(5f, 6f);

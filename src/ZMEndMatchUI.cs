@@ -183,6 +183,7 @@ public class ZMEndMatchUI : MonoBehaviour
 
         zmManager.Restart();
         endMatchPanel.SetActive(false);
+        rematchPanel.SetActive(true);
 
         // Killing the tween stops its OnComplete from hiding the rematch panel after the screen
         // has closed.

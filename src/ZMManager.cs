@@ -132,8 +132,8 @@ public class ZMManager : MonoBehaviour
                 buffPoints.Add(temp);
             }
         }
-        // Points are removed from the free list as buffs spawn and are never returned, so at most
-        // 441 buffs can be placed before SpawnBuff's random index hits an empty list.
+        // Points are removed from the free list as buffs spawn and come back only here (Start and
+        // Restart), so at most 441 buffs can be placed in one run.
         freeBuffPoints.AddRange(buffPoints);
     }
     void OnEnable()
@@ -215,10 +215,9 @@ public class ZMManager : MonoBehaviour
     // Создать баффы на поле
     private IEnumerator SpawnBuffs() 
     {
-        // The bound is re-evaluated each pass while buffContainer fills, so fewer than buffCount -
-        // existing buffs may spawn. Example: buffCount 5 with 1 existing buff gives i<4, then
-        // i=1<3, i=2<3, i=3 stops after 3 spawns.
-        for (int i = 0; i < currentWave.buffCount - buffContainer.transform.childCount; i++) 
+        // The count is taken once, before buffContainer starts to fill.
+        int buffsToSpawn = currentWave.buffCount - buffContainer.transform.childCount;
+        for (int i = 0; i < buffsToSpawn; i++) 
         {
             yield return new WaitForSeconds(currentWave.buffCooldown);
             SpawnBuff();
@@ -315,6 +314,7 @@ public class ZMManager : MonoBehaviour
 
         currentWaveIndex = 0;
         SetSoftCurrency();
+        InitBuffPoints();
         waves = ServiceXML.Instance.GetZombieWaves();
         currentWave = waves[currentWaveIndex % waves.Count];
         Time.timeScale = 0;

@@ -1,0 +1,7 @@
+public enum ChooseTeamPage
+{
+    team,
+    ball,
+    field,
+    confirm
+}

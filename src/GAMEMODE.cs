@@ -1,0 +1,9 @@
+public enum GAMEMODE
+{
+    CLASSIC,
+    WC,
+    CRAZY,
+    NEWENDLESS,
+    ZOMBIE,
+    ENDLESS
+}
