@@ -39,7 +39,7 @@ public static class Commands
                 case "quit":
                     return null;
                 case "show":
-                    return Show();
+                    return arg == "" ? Show() : Show(arg);
                 case "wait":
                     if (!Number(arg, out float seconds))
                     {
@@ -137,6 +137,23 @@ public static class Commands
         }
         return null;
     }
+
+    // One object: shown or not, its scale and x, its image (sprite, alpha) and its text (alpha).
+    static string Show(string name)
+    {
+        GameObject go = Engine.Objects.LastOrDefault(o => o.name == name);
+        if (go == null)
+        {
+            return "no object named " + name;
+        }
+        var image = go.GetComponent<Image>();
+        var text = go.GetComponentInChildren<TextMeshProUGUI>(true);
+        return name + ": " + (go.activeInHierarchy ? "shown" : "hidden") + ", scale " + F(go.transform.localScale.x) + ", x " + F(go.transform.localPosition.x)
+            + (image == null ? "" : ", sprite " + (image.sprite == null ? "none" : image.sprite.name) + " alpha " + F(image.color.a))
+            + (text == null ? "" : ", text '" + text.text + "' alpha " + F(text.color.a));
+    }
+
+    static string F(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
 
     // The scene, its open panels, the buttons that can be pressed, the texts shown, the coins and the time scale.
     public static string Show()

@@ -69,7 +69,8 @@ public static class Scenes
         AutoFill(menu, canvas, "softCurrencyTxt", "customizationPanel", "continuePanel", "freeGiftPanel");
         AutoFill(menu, Tr(menu, "customizationPanel"), "customizationCloseBtn");
         AutoFill(menu, Tr(menu, "continuePanel"), "continueBtn", "newGameBtn");
-        foreach (string panel in new[] { "customizationPanel", "continuePanel", "freeGiftPanel" })
+        // The remove-ads button starts hidden: the menu only ever shows it, while ads are not removed.
+        foreach (string panel in new[] { "customizationPanel", "continuePanel", "freeGiftPanel", "removeAdsBtn" })
         {
             Tr(menu, panel).gameObject.SetActive(false);
         }
@@ -89,23 +90,29 @@ public static class Scenes
     static void CrazyCupMenuScene()
     {
         Transform canvas = Ui("Canvas", null).transform;
+        GameObject settings = NewSettings(canvas);
+        PopUpUI popUp = NewPopUp(canvas);
+        // The team choice starts first: its Start fills the team page, which a run in progress then hides.
+        ChooseTeam team = NewChooseTeam(canvas, settings, popUp);
         var select = Ui("CrazyModeLevelSelection", canvas).AddComponent<CrazyModeLevelSelection>();
         GameObject levels = Ui("levelSelectionPanel", select.transform);
+        ((RectTransform)levels.transform).rect = new Rect(0, 0, 1100, 100);
+        Set(select, "fieldSprites", new List<Sprite>(ServiceSprites.Instance.GetFieldColoredPreviews()));
         Set(select, "levelSelectionPanel", levels);
         Set(select, "levelPreviewPrefab", Engine.Asset(() =>
         {
+            // A page of the level scroll is 1100 wide, as the selection's scroll step says.
             var preview = Ui("CrazyModeLevelPreview", null).AddComponent<CrazyModeLevelPreview>();
+            ((RectTransform)preview.transform).rect = new Rect(0, 0, 1100, 100);
             preview.gameObject.AddComponent<Image>();
             AutoFill(preview);
             return preview.gameObject;
         }));
-        GameObject settings = NewSettings(canvas);
-        PopUpUI popUp = NewPopUp(canvas);
         var rateUs = Ui("RateUsPanel", canvas).AddComponent<RateUs>();
         AutoFill(rateUs);
         rateUs.gameObject.SetActive(false);
         // The team choice lies over the level selection; its panel is the selection's team panel.
-        Set(select, "teamSelectionPanel", Get(NewChooseTeam(canvas, settings, popUp), "panel"));
+        Set(select, "teamSelectionPanel", Get(team, "panel"));
         Set(select, "settingsPanel", settings);
         Set(select, "popUp", popUp);
         Set(select, "popUpPanel", popUp.gameObject);
@@ -268,9 +275,12 @@ public static class Scenes
     }
 
     // A snapping horizontal scroll; its value changes go to the handler and to the snap's direction, as bound in the inspector.
+    // The strip scrolls itself; its parent is the view, one tile wide (the strip's padding centres the chosen tile).
     static void NewScroll(Transform content, UnityAction<Vector2> handler)
     {
         var scroll = content.gameObject.AddComponent<ScrollRect>();
+        scroll.content = (RectTransform)content;
+        scroll.viewport = (RectTransform)content.parent;
         content.gameObject.AddComponent<HorizontalLayoutGroup>();
         var snap = content.gameObject.AddComponent<ScrollSnapHelper>();
         scroll.onValueChanged.AddListener(handler);

@@ -147,19 +147,56 @@ namespace UnityEngine.UI
 
         public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
 
+        public RectTransform content { get; set; }
+
+        public RectTransform viewport { get; set; }
+
+        private Vector2 seen;
+
+        private float Hidden => content.rect.width - (viewport ?? (RectTransform)transform).rect.width;
+
+        // Like Unity, the content moves so that this share of its width past the view's is scrolled out to the left.
         public float horizontalNormalizedPosition
         {
             get => horizontal;
             set
             {
                 horizontal = value;
+                if (content != null)
+                {
+                    content.anchoredPosition = new Vector2(-value * Hidden, content.anchoredPosition.y);
+                    seen = content.anchoredPosition;
+                }
                 onValueChanged.Invoke(new Vector2(value, 0));
+            }
+        }
+
+        // As Unity's LateUpdate does, content moved by other code (a snap) reports its new position.
+        void Update()
+        {
+            if (content != null && content.anchoredPosition != seen)
+            {
+                seen = content.anchoredPosition;
+                horizontal = Hidden == 0 ? 0 : -seen.x / Hidden;
+                onValueChanged.Invoke(new Vector2(horizontal, 0));
             }
         }
     }
 
+    // With the content size fitter of a scroll strip: each frame its width becomes its children's and the spacing between.
     public class HorizontalLayoutGroup : MonoBehaviour
     {
         public float spacing { get; set; }
+
+        void Update()
+        {
+            var own = (RectTransform)transform;
+            float width = spacing * Mathf.Max(0, transform.childCount - 1);
+            foreach (Transform child in transform)
+            {
+                width += ((RectTransform)child).rect.width;
+            }
+            own.rect = new Rect(0, 0, width, own.rect.height);
+        }
     }
 }
