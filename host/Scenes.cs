@@ -126,7 +126,8 @@ public static class Scenes
         NewKeeper("EnemyKeeper", null, new Vector3(0, 13), GoalkeeperBot.TypeGoalkeeper.ENEMY);
         // The ball waits on the player's keeper, who passes it up at kick-off.
         managers.ball = NewBall(new Vector3(0, -13), false);
-        foreach (Vector3 at in new[] { new Vector3(-3, 3), new Vector3(3, 3), new Vector3(0, 6) })
+        // The first crate lies within the bomb's reach.
+        foreach (Vector3 at in new[] { new Vector3(-2, -2), new Vector3(3, 3), new Vector3(0, 6) })
         {
             GameObject crate = Box("Crate", null, at, new Vector2(1.5f, 1.5f), false).gameObject;
             crate.tag = "Obstacle";
@@ -217,7 +218,10 @@ public static class Scenes
         Set(tutorial, "scrollController", team);
         Set(tutorial, "popUp", NewPopUp(null));
         Set(tutorial, "topPanel", new List<GameObject> { Ui("topPanel", tutorial.transform) });
-        Set(tutorial, "tutorialAnimation", Ui("tutorialAnimation", tutorial.transform).AddComponent<SkeletonGraphic>());
+        // The demo animation and its OK button lie on the tint, and go when it goes.
+        AutoFill(tutorial, null, "tint");
+        Set(tutorial, "tutorialAnimation", Ui("tutorialAnimation", Tr(tutorial, "tint")).AddComponent<SkeletonGraphic>());
+        AutoFill(tutorial, Tr(tutorial, "tint"), "okBTN");
         AutoFill(tutorial);
         foreach (string hidden in new[] { "tutorialWall", "tint", "okBTN", "welcomeText", "thumbsText", "bodyPartsText", "scoreText" })
         {

@@ -87,8 +87,11 @@ public class EndlessManager : MonoBehaviour
         BallController.namePlayer = string.Empty;
     }
 
+    // A goal ends the run of play, in the tutorial too, so the ball cannot score again.
     private void Goal()
     {
+        GameManagers.instance.isMoveBall = false;
+        GameManagers.instance.ball.StopVelocityBall();
         if (!isTutorial && !isGameOver)
         {
             StartCoroutine(NextPart());
@@ -98,8 +101,6 @@ public class EndlessManager : MonoBehaviour
     // The camera moves up one part, the ball is set at the same place on the new part, play resumes.
     private IEnumerator NextPart()
     {
-        GameManagers.instance.isMoveBall = false;
-        GameManagers.instance.ball.StopVelocityBall();
         MainRoot.Instance.userConfig.nePartsPassed++;
         cameraController.MoveNextPart();
         yield return new WaitWhile(() => NewCameraController.isMovingCamera);
