@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -138,7 +139,8 @@ public static class Commands
         return null;
     }
 
-    // The scene, its open panels, the buttons that can be pressed, the texts shown, the coins and the time scale.
+    // The scene, its open panels, the buttons that can be pressed, the texts shown, in a match the field, the coins and
+    // the time scale.
     public static string Show()
     {
         var panels = Engine.Objects.Where(go => go.activeInHierarchy
@@ -147,10 +149,17 @@ public static class Commands
         var texts = Live<TextMeshProUGUI>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text))
             .Select(t => (t.name == "Text" ? t.transform.parent.name : t.name) + ": " + t.text);
         string coins = MainRoot.Instance != null ? MainRoot.Instance.userConfig.softCurrency.ToString() : "-";
+        var field = Engine.Objects.Where(go => go.activeInHierarchy && (go.CompareTag("Ball") || go.CompareTag("Player") || go.CompareTag("Zombie")
+            || go.GetComponent<Bomb>() != null || go.GetComponent<FreezeBuff>() != null || go.GetComponent<SpeedUpBuff>() != null || go.GetComponent<PeopleIdle>() != null))
+            .Select(go => go.name + " " + Xy(go.transform.position) + (go.GetComponent<Rigidbody2D>() is Rigidbody2D rb ? " v" + Xy(rb.velocity) : "")
+                + (go.GetComponent<SkeletonAnimation>()?.state.GetCurrent(0) is Spine.TrackEntry t ? " " + t.AnimationName : ""));
         return "scene: " + SceneManager.GetActiveScene().name
             + "\npanels: " + string.Join(", ", panels)
             + "\nbuttons: " + string.Join(", ", buttons)
             + "\ntexts: " + string.Join(" | ", texts)
+            + (field.Any() ? "\nfield: " + string.Join(" | ", field) : "")
             + "\ncoins: " + coins + "  timeScale: " + Time.timeScale.ToString(CultureInfo.InvariantCulture);
     }
+
+    static string Xy(Vector2 v) => string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", v.x, v.y);
 }

@@ -433,7 +433,10 @@ public static class Scenes
             go.layer = ZombieLayer;
             go.AddComponent<MeshRenderer>();
             go.AddComponent<SkeletonAnimation>();
-            Obj("FreezeBuff", go.transform).AddComponent<SkeletonAnimation>().gameObject.SetActive(false);
+            // The frozen overlay starts on its snowfall, which a zombie spawned during a freeze skips into.
+            var overlay = Obj("FreezeBuff", go.transform).AddComponent<SkeletonAnimation>();
+            overlay.AnimationName = "Snowfall3";
+            overlay.gameObject.SetActive(false);
             var zombie = go.AddComponent<EnemyMoveZombie>();
             zombie.skin = "Zombie";
             zombie.life = name.StartsWith("Box") ? 2 : 1;

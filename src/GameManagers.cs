@@ -47,9 +47,11 @@ public class GameManagers : MonoBehaviour
         FreezeBuff.freezeBuffCollision += Freeze;
     }
 
+    // A freeze still running when the match ends ends with it, so the next match does not start frozen.
     private void OnDisable()
     {
         FreezeBuff.freezeBuffCollision -= Freeze;
+        Bot.isFreeze = false;
     }
 
     // A new freeze restarts the timer instead of stacking.
