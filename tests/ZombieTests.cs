@@ -429,8 +429,9 @@ public class ZombieTests : IDisposable
         Assert.False(Shown("rematchPanel"));
         string file = Path.Combine(Application.temporaryCachePath, "shared img.png");
         File.Delete(file);
-        Assert.Contains("Share: file " + file + ", subject Scroll Soccer, text Look at my score! Can you beat it?",
-            Printed(() => Play.Do("click shareButton")));
+        string shared = Printed(() => Play.Do("click shareButton"));
+        Assert.Contains("Share: file " + file + ", subject ", shared);
+        Assert.Contains(", text " + Lean.Localization.LeanLocalization.GetTranslationText("ShareDefault"), shared);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
         Play.Do("click homeButton");
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
