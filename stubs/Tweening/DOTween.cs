@@ -32,16 +32,6 @@ namespace DG.Tweening
         internal float duration;
         internal bool active = true;
 
-        public bool IsActive()
-        {
-            return active;
-        }
-
-        public void Kill()
-        {
-            active = false;
-        }
-
         internal bool TargetGone => target is UnityEngine.Object o && o == null;
 
         // Puts the tween at a time of its current loop (0..duration).

@@ -16,11 +16,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();
@@ -42,11 +37,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
         }
 
         public void RemoveAllListeners()
@@ -124,14 +114,12 @@ namespace UnityEngine.UI
     {
         private float current;
 
-        public float minValue { get; set; }
-
         public float maxValue { get; set; } = 1f;
 
         public float value
         {
             get => current;
-            set => current = System.Math.Max(minValue, System.Math.Min(maxValue, value));
+            set => current = System.Math.Max(0f, System.Math.Min(maxValue, value));
         }
     }
 

@@ -142,17 +142,12 @@ namespace UnityEngine
 
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
-        // Only rotations about z occur in this 2D game, so the z angle is all that is read back.
-        public Vector3 eulerAngles => new Vector3(0, 0, Mathf.Repeat(2f * Mathf.Atan2(z, w) * Mathf.Rad2Deg, 360f));
-
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             float half = angle * Mathf.Deg2Rad / 2f;
             Vector3 a = axis.normalized * Mathf.Sin(half);
             return new Quaternion(a.x, a.y, a.z, Mathf.Cos(half));
         }
-
-        public static Quaternion Euler(float x, float y, float z) => AngleAxis(z, Vector3.forward);
     }
 
     public struct Color
@@ -171,14 +166,6 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
-
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
     }
 
     public struct Color32
@@ -244,9 +231,6 @@ namespace UnityEngine
 
         public Vector3 ClosestPoint(Vector3 p) => new Vector3(
             Mathf.Clamp(p.x, min.x, max.x), Mathf.Clamp(p.y, min.y, max.y), Mathf.Clamp(p.z, min.z, max.z));
-
-        public bool Intersects(Bounds o) =>
-            min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
     }
 
     public static class Mathf
@@ -270,13 +254,9 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-
-        public static bool Approximately(float a, float b) =>
-            Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
     }
 
     public static class Random

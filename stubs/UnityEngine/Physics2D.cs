@@ -75,8 +75,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string name) => string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(names, name);
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
-
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | 1 << l);
     }

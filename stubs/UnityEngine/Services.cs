@@ -37,38 +37,22 @@ namespace UnityEngine
         Space = 32,
     }
 
-    // The host feeds input: Press(key), MouseDown/MouseUp(button) and mousePosition; flags last one frame.
+    // The host feeds input: Press(key); the flag lasts one frame.
     public static class Input
     {
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        static readonly HashSet<int> downs = new HashSet<int>();
-        static readonly HashSet<int> ups = new HashSet<int>();
-
-        public static Vector3 mousePosition { get; set; }
-
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 
-        public static bool GetMouseButtonDown(int button) => downs.Contains(button);
-
-        public static bool GetMouseButtonUp(int button) => ups.Contains(button);
-
         public static void Press(KeyCode key) => keys.Add(key);
-
-        public static void MouseDown(int button = 0) => downs.Add(button);
-
-        public static void MouseUp(int button = 0) => ups.Add(button);
 
         internal static void EndFrame()
         {
             keys.Clear();
-            downs.Clear();
-            ups.Clear();
         }
 
         internal static void Reset()
         {
             EndFrame();
-            mousePosition = default;
         }
     }
 
@@ -106,18 +90,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => values[key] = value;
 
-        public static string GetString(string key, string defaultValue = "") =>
-            values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-
-        public static void SetString(string key, string value) => values[key] = value;
-
         public static bool HasKey(string key) => values.ContainsKey(key);
 
         public static void DeleteAll() => values.Clear();
-
-        public static void Save()
-        {
-        }
     }
 
     // No sign-in service here: nobody is ever authenticated.
