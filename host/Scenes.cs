@@ -155,7 +155,8 @@ public static class Scenes
 
         zm.cameraController = NewCamera(new Vector3(0, 0, -10)).AddComponent<CameraController>();
         AutoFill(zm.cameraController);
-        Walls(null, -33f, 37f, 80f);
+        // The top wall's face (35) keeps the ball within reach of the packs' spawn row (y 33, reaching 34.69).
+        Walls(null, -33f, 35.5f, 80f);
         PlayerTeamController team = NewTeam(null, new Vector3(0, -30));
         // The ball rests on the middle player's body; its collider wakes at kick-off and the body sends it up.
         managers.ball = NewBall(team.transform.GetChild(1).Find("Body").position, false);
@@ -436,7 +437,8 @@ public static class Scenes
         return buff;
     }
 
-    // Three zombies side by side; a pack named "Box..." holds the two-hit box zombies.
+    // Three zombies side by side; a pack named "Box..." holds the two-hit box zombies, "Run..." runners and "Kaiju..."
+    // three-hit Kaiju zombies.
     static GameObject NewPack(string name)
     {
         GameObject pack = Obj(name);
@@ -452,9 +454,9 @@ public static class Scenes
             overlay.AnimationName = "Snowfall3";
             overlay.gameObject.SetActive(false);
             var zombie = go.AddComponent<EnemyMoveZombie>();
-            zombie.skin = "Zombie";
-            zombie.life = name.StartsWith("Box") ? 2 : 1;
-            zombie.speed = 2f;
+            zombie.skin = name.StartsWith("Kaiju") ? "KaijuZombie" : "Zombie";
+            zombie.life = name.StartsWith("Box") ? 2 : name.StartsWith("Kaiju") ? 3 : 1;
+            zombie.speed = name.StartsWith("Run") ? 3f : 2f;
         }
         return pack;
     }

@@ -91,6 +91,7 @@ public class ZMManager : MonoBehaviour
     /// </summary>
     private IEnumerator RoundStart() 
     {
+        pauseBtn.gameObject.SetActive(false);
         peopleController.PeopleStart();
         AkSoundEngine.PostEvent("Countdown", this.gameObject);
         // Realtime wait because timeScale is 0 here; a scaled WaitForSeconds would never finish.
@@ -384,7 +385,6 @@ public class ZMManager : MonoBehaviour
     {
         AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
         pausePanel.SetActive(false);
-        pauseBtn.gameObject.SetActive(true);
 
         StartCoroutine(ResumeGame());
     }

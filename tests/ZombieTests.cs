@@ -95,6 +95,9 @@ public class ZombieTests : IDisposable
         Kickoff(0);
         Assert.Equal(GAMEMODE.ZOMBIE, MainRoot.Instance.gameMode);
         Assert.Equal(0f, Time.timeScale);
+        // The countdown can't be paused.
+        Play.Do("key Escape");
+        Assert.False(Shown("pausePanel") || Shown("pauseBtn"));
         Assert.Equal("1", Text("waveText"));
         Assert.Equal("PeopleIdle", Anim(Play.Find<PeopleIdle>()));
 
@@ -145,11 +148,12 @@ public class ZombieTests : IDisposable
         Engine.Run(0.5f);
         Assert.Equal("Idle", Anim(Play.Named("Player1").transform));
 
-        // The bottom wall sends the ball up at 45 degrees on the side it came from; the top wall and a side wall turn it back.
+        // The bottom wall sends the ball up at 45 degrees on the side it came from; the top wall turns it back within reach
+        // of the packs' spawn row (y 33, reaching 34.69), and a side wall turns it back.
         Shoot(2f, -31.8f, -3, -10);
         Heading(new Vector2(-1, 1));
-        Shoot(5f, 35.3f, 0, 1);
-        Assert.True(Ball.GetVelocity().y < 0);
+        Shoot(5f, 34f, 0, 1);
+        Assert.True(Ball.GetVelocity().y < 0 && Ball.transform.position.y < 34.69f);
         Shoot(-5.6f, 0f, -1, 0);
         Assert.True(Ball.GetVelocity().x > 0);
     }
@@ -211,7 +215,7 @@ public class ZombieTests : IDisposable
     }
 
     [Fact]
-    public void BoxZombieTakesTwoHitsAndWavesRepeatAfterTheLast()
+    public void BoxKaijuAndRunningZombiesTakeTheirHitsAndWavesRepeatAfterTheLast()
     {
         ZMManager zm = Kickoff();
         // Wave 1 counts as wave 2, so clearing it brings the last wave, whose second pack holds box zombies.
@@ -229,9 +233,25 @@ public class ZombieTests : IDisposable
         Shoot(box.transform.position.x, box.transform.position.y - 2.3f, 0, 1, 0.05f);
         Assert.Equal("ZombieDefeat", Anim(box));
 
-        // After the last wave comes the first again.
+        // The last wave: runners, then Kaiju zombies in their own look, with the plain damage clip.
         KillAll();
         Assert.Equal("4", Text("waveText"));
+        Engine.Run(1.6f);
+        EnemyMoveZombie runner = Zombies.First(z => z.transform.parent.name == "RunPack(Clone)");
+        Assert.Equal("ZombieRun", Anim(runner));
+        Shoot(runner.transform.position.x, runner.transform.position.y - 2.3f, 0, 1, 0.05f);
+        Assert.Equal("ZombieDefeat", Anim(runner));
+        Engine.Run(3f);
+        EnemyMoveZombie kaiju = Zombies.First(z => z.transform.parent.name == "KaijuPack(Clone)");
+        Assert.NotEmpty(kaiju.anim.Skeleton.Skin.Attachments);
+        Shoot(kaiju.transform.position.x, kaiju.transform.position.y - 2.3f, 0, 1, 0.05f);
+        Assert.True(kaiju.life == 2 && Anim(kaiju) == "ZombieDamage");
+        Engine.Run(0.5f);
+        Assert.Equal("ZombieWalk", Anim(kaiju));
+
+        // After the last wave comes the first again.
+        KillAll();
+        Assert.Equal("5", Text("waveText"));
         Engine.Run(1f);
         Assert.All(Zombies, z => Assert.Equal("Pack1(Clone)", z.transform.parent.name));
     }
@@ -334,6 +354,9 @@ public class ZombieTests : IDisposable
         Assert.True(Shown("pausePanel"));
 
         Assert.Contains("Wwise: Countdown", Printed(() => Play.Do("key Escape")));
+        Assert.False(Shown("pausePanel"));
+        // The countdown can't be paused: time stays frozen until it ends.
+        Play.Do("key Escape");
         Assert.False(Shown("pausePanel"));
         Engine.Run(1.5f);
         Assert.Equal(0f, Time.timeScale);
