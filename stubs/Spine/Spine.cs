@@ -138,7 +138,5 @@ namespace Spine
         }
 
         public string Name { get; }
-        public Sprite Sprite { get; internal set; }
-        public Material Material { get; internal set; }
     }
 }

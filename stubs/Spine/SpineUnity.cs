@@ -61,7 +61,7 @@ namespace Spine.Unity.Modules.AttachmentTools
         public static Attachment GetRemappedClone(this Attachment o, Sprite sprite, Material sourceMaterial,
             bool premultiplyAlpha = true, bool cloneMeshAsLinked = true, bool useOriginalRegionSize = false)
         {
-            return new Attachment(o.Name) { Sprite = sprite, Material = sourceMaterial };
+            return new Attachment(o.Name);
         }
     }
 
@@ -78,7 +78,7 @@ namespace Spine.Unity.Modules.AttachmentTools
             var skin = new Skin(newName);
             foreach (var pair in o.Attachments)
             {
-                skin.AddAttachment(pair.Key.slotIndex, pair.Key.name, new Attachment(pair.Value.Name) { Material = outputMaterial });
+                skin.AddAttachment(pair.Key.slotIndex, pair.Key.name, new Attachment(pair.Value.Name));
             }
             return skin;
         }

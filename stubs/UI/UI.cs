@@ -39,11 +39,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in listeners.ToArray())

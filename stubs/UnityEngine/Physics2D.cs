@@ -63,10 +63,7 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public Vector2 normal;
-        public Vector2 point;
         public float distance;
-
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class LayerMask
@@ -164,7 +161,7 @@ namespace UnityEngine
                     if (Overlaps(probe, shape))
                     {
                         Vector2 normal = Contact(probe, shape).normal;
-                        hits.Add(new RaycastHit2D { collider = c, normal = normal, point = probe.c - normal * radius, distance = t });
+                        hits.Add(new RaycastHit2D { collider = c, normal = normal, distance = t });
                         break;
                     }
                 }
