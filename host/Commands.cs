@@ -103,9 +103,26 @@ public static class Commands
         Engine.Objects.Where(go => go.activeInHierarchy && (name == null || go.name == name)).Select(go => go.GetComponent<T>())
             .Where(c => c != null);
 
+    static bool IsPanel(GameObject go) =>
+        go.name.EndsWith("Panel") || go.name.EndsWith("panel") || go.name.EndsWith("Page") || go.name.EndsWith("PopUp");
+
+    // Active objects as drawn: roots in order, each followed by its children depth-first (later ones on top).
+    static List<GameObject> Drawn() =>
+        Engine.Objects.Where(go => go.transform.parent == null).SelectMany(Tree).Where(go => go.activeInHierarchy).ToList();
+
+    static IEnumerable<GameObject> Tree(GameObject go) => go.transform.Cast<Transform>().SelectMany(t => Tree(t.gameObject)).Prepend(go);
+
+    // The buttons a tap reaches: an open panel or pop-up covers what is drawn before it, so only the last one and what
+    // is drawn after it (its own buttons, later ones) can be pressed.
+    static IEnumerable<Button> Buttons()
+    {
+        List<GameObject> drawn = Drawn();
+        return drawn.Skip(drawn.FindLastIndex(IsPanel)).Select(go => go.GetComponent<Button>()).Where(b => b != null && b.enabled && b.interactable);
+    }
+
     static string Click(string name)
     {
-        Button button = Live<Button>(name).LastOrDefault(b => b.enabled && b.interactable);
+        Button button = Buttons().LastOrDefault(b => b.name == name);
         if (button == null)
         {
             return "no active button named " + name;
@@ -156,13 +173,12 @@ public static class Commands
 
     static string F(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
 
-    // The scene, its open panels, the buttons that can be pressed, the texts shown, in a match the field, the coins and
-    // the time scale.
+    // The scene, its open panels, the buttons that can be pressed, the texts shown, in a match the field and the camera,
+    // the coins and the time scale.
     public static string Show()
     {
-        var panels = Engine.Objects.Where(go => go.activeInHierarchy
-            && (go.name.EndsWith("Panel") || go.name.EndsWith("panel") || go.name.EndsWith("Page") || go.name.EndsWith("PopUp"))).Select(go => go.name);
-        var buttons = Live<Button>().Where(b => b.enabled && b.interactable).Select(b => b.name);
+        var panels = Engine.Objects.Where(go => go.activeInHierarchy && IsPanel(go)).Select(go => go.name);
+        var buttons = Buttons().Select(b => b.name);
         var texts = Live<TextMeshProUGUI>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text))
             .Select(t => (t.name == "Text" ? t.transform.parent.name : t.name) + ": " + t.text);
         string coins = MainRoot.Instance != null ? MainRoot.Instance.userConfig.softCurrency.ToString() : "-";
@@ -175,6 +191,7 @@ public static class Commands
             + "\nbuttons: " + string.Join(", ", buttons)
             + "\ntexts: " + string.Join(" | ", texts)
             + (field.Any() ? "\nfield: " + string.Join(" | ", field) : "")
+            + (Camera.main is Camera camera ? "\ncamera: " + Xy(camera.transform.position) + " size " + F(camera.orthographicSize) : "")
             + "\ncoins: " + coins + "  timeScale: " + Time.timeScale.ToString(CultureInfo.InvariantCulture);
     }
 

@@ -111,7 +111,9 @@ public static class Scenes
         var rateUs = Ui("RateUsPanel", canvas).AddComponent<RateUs>();
         AutoFill(rateUs);
         rateUs.gameObject.SetActive(false);
-        // The team choice lies over the level selection; its panel is the selection's team panel.
+        // The team choice lies over the level selection (under the rating prompt, settings and pop-ups); its panel is the
+        // selection's team panel.
+        OnTop(team, rateUs, settings.transform, popUp);
         Set(select, "teamSelectionPanel", Get(team, "panel"));
         Set(select, "settingsPanel", settings);
         Set(select, "popUp", popUp);
@@ -251,7 +253,9 @@ public static class Scenes
         AutoFill(team, panel.transform, "teamPage", "ballPage", "fieldPage", "confirmPage", "randomPurchasePanel", "packPanel",
             "editChoiseBTN", "confirmChoiceBTN", "adBtn", "adLoading", "randomBtn", "homeBtn", "shareBtn", "settingsBtn",
             "softCurrencyTxt", "packBTN");
-        AutoFill(team, Tr(team, "teamPage"), "teamNameTXT", "worldCupBTN", "crazyBTN", "worldCupPanel", "crazyPanel");
+        // The tab panels lie under the tab buttons.
+        AutoFill(team, Tr(team, "teamPage"), "worldCupPanel", "crazyPanel");
+        AutoFill(team, Tr(team, "teamPage"), "teamNameTXT", "worldCupBTN", "crazyBTN");
         AutoFill(team, Tr(team, "worldCupPanel"), "teamWCPreviewScroll");
         AutoFill(team, Tr(team, "crazyPanel"), "teamCrazyPreviewScroll");
         AutoFill(team, Tr(team, "ballPage"), "ballPreviewScroll", "ballNameTXT");
@@ -275,6 +279,8 @@ public static class Scenes
         NewScroll(Tr(team, "teamCrazyPreviewScroll"), team.OnCrazyTeamScrollValueChanged);
         NewScroll(Tr(team, "ballPreviewScroll"), team.OnBallScrollValueChanged);
         NewScroll(Tr(team, "fieldPreviewScroll"), team.OnFieldScrollValueChanged);
+        // The random purchase spins over the bottom buttons; settings and pop-ups open over the team choice.
+        OnTop(Tr(team, "randomPurchasePanel"), settings.transform, popUp);
         return team;
     }
 
@@ -309,6 +315,15 @@ public static class Scenes
         languages.gameObject.SetActive(false);
         panel.SetActive(false);
         return panel;
+    }
+
+    // Draws each one above its siblings, the last on top.
+    static void OnTop(params Component[] parts)
+    {
+        foreach (Component part in parts)
+        {
+            part.transform.SetAsLastSibling();
+        }
     }
 
     static PopUpUI NewPopUp(Transform parent)

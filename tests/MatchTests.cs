@@ -224,10 +224,9 @@ public class MatchTests
         Assert.True(Ball.GetComponent<Collider2D>().enabled);
         Assert.True(Ball.GetVelocity().y > 0);
         Assert.Equal(48f, Get<float>(Play.Find<CameraController>(), "heightSizeFields"));
-        Assert.Equal(16.5f, Camera.main.orthographicSize);
         Hold(new Vector3(5, 8));
         Play.Do("wait 0.05");
-        Assert.Equal(8, Pos("Main Camera").y, 3);
+        Assert.Contains("\ncamera: (0.0, 8.0) size 16.5\n", Play.Do("show"));
     }
 
     // Stage 4 plays the second level's ball on the middle field; with the tutorial done the camera eases after the ball.

@@ -122,7 +122,7 @@ public class MenuTests
         Play.Do("click continueBtn");
         Assert.Equal("CrazyCupMenu", Scene);
 
-        Play.Do("click mainMenuBtn");
+        Play.Do("click homeBtn");
         Play.Do("click crazyBtn");
         Play.Do("click newGameBtn");
         PopUp("CCProgress lost");
@@ -158,6 +158,7 @@ public class MenuTests
         Play.Start();
         Play.Do("click removeAdsBtn");
         PopUp("CheckInternet");
+        Play.Do("click okBtn");
         Assert.True(Shown("removeAdsBtn"));
         Assert.Equal(0, PlayerPrefs.GetInt("ads_removed"));
 
@@ -175,17 +176,20 @@ public class MenuTests
     {
         Play.Start();
         C.isWorldCupInProgress = true;
-        Play.Do("click settingsBtn");
-        Play.Do("click languageBtn");
-        Play.Do("click worldCupBtn");
-        Play.Do("click achievementsBtn");
-        Play.Do("click customizationBtn");
-        Play.Do("key Escape");
-        foreach (string overlay in new[] { "customizationPanel", "settingsPanel", "languagesPanel", "continuePanel", "PopUp" })
+        // Each overlay covers the main buttons, so one is opened at a time.
+        foreach (string taps in new[] { "settingsBtn languageBtn", "worldCupBtn", "achievementsBtn", "customizationBtn" })
         {
-            Assert.False(Go(overlay).activeSelf, overlay);
+            foreach (string tap in taps.Split(' '))
+            {
+                Play.Do("click " + tap);
+            }
+            Play.Do("key Escape");
+            foreach (string overlay in new[] { "customizationPanel", "settingsPanel", "languagesPanel", "continuePanel", "PopUp" })
+            {
+                Assert.False(Go(overlay).activeSelf, overlay);
+            }
+            Assert.True(Shown("mainPanel"));
         }
-        Assert.True(Shown("mainPanel"));
 
         Play.Do("key Escape");
         PopUp("QuitTheGame");
@@ -216,6 +220,7 @@ public class MenuTests
             Assert.NotEqual("Red", ServiceXML.Instance.teams[0].name);
             Play.Do("click achievementsBtn");
             PopUp("GooglePlayLogin");
+            Play.Do("click okBtn");
 
             Play.Do("click settingsBtn");
             Play.Do("click languageBtn");
@@ -338,6 +343,7 @@ public class MenuTests
         C.softCurrency = 100;
         Play.Do("click randomBtn");
         PopUp("NoMoney");
+        Play.Do("click okBtn");
         Assert.Equal(100, C.softCurrency);
 
         C.softCurrency = 300;
@@ -364,6 +370,7 @@ public class MenuTests
         ServiceIronSource.Instance.VideoReady = false;
         Play.Do("click adBtn");
         PopUp("No Ads");
+        Play.Do("click okBtn");
         Assert.Equal(450, C.softCurrency);
 
         string file = Path.Combine(Application.temporaryCachePath, "shared img.png");
@@ -423,6 +430,8 @@ public class MenuTests
         Play.Do("click crazyBtn");
         Assert.True(C.ccPlayerTeamId == null && C.levelStage == 0 && PlayerPrefs.GetInt("LastAnimatedStar") == 0);
         Assert.True(Shown("teamPage"));
+        // The team choice lies over the levels: their confirm can't be pressed before a team is.
+        Assert.Equal("no active button named confirmBtn", Commands.Run("click confirmBtn"));
 
         Play.Do("click confirmChoiceBTN");
         Assert.True(C.ccPlayerTeamId == "Red" && C.isCrazyModeInProgress && !Shown("chooseTeamPanel"));
@@ -461,6 +470,7 @@ public class MenuTests
     public void CrazyMenuButtonsRemoveAdsAndEscape()
     {
         Play.Start("CrazyCupMenu");
+        Play.Do("click confirmChoiceBTN");
         Play.Do("click settingsBtn");
         Assert.True(Shown("settingsPanel"));
         Play.Do("key Escape");
@@ -476,6 +486,7 @@ public class MenuTests
         Assert.Equal("Menu", Scene);
 
         Play.Do("click crazyBtn");
+        Play.Do("click continueBtn");
         Assert.False(Shown("removeAdsBtn"));
         Play.Do("key Escape");
         Assert.Equal("Menu", Scene);

@@ -75,11 +75,12 @@ public class ZombieTests : IDisposable
         Engine.Run(0.9f);
     }
 
-    // A zombie walks into the crowd; the "Failed!!!" title plays, then the end screen opens.
+    // A zombie walks into the crowd; the "Failed!!!" title plays, then the end screen opens and its share preview,
+    // which covers the rematch button, slides away.
     static void Overrun()
     {
         Zombies[0].transform.position = new Vector3(0, -34);
-        Engine.Run(2.5f);
+        Engine.Run(3.1f);
         Assert.True(Shown("endMatchPanel"));
     }
 
@@ -401,6 +402,7 @@ public class ZombieTests : IDisposable
     {
         ZMManager zm = Kickoff();
         Overrun();
+        Assert.DoesNotContain("pauseBtn", Play.Do("show"));
         Assert.False(Shown("homeButton") || Shown("startNewButton"));
         Assert.True(Shown("rematchPanel") && Shown("adText"));
         Assert.False(Shown("coinsText"));

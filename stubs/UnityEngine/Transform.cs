@@ -71,6 +71,13 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) => position += translation;
 
+        // Last among its parent's children: drawn above them.
+        public void SetAsLastSibling()
+        {
+            parentTransform?.children.Remove(this);
+            parentTransform?.children.Add(this);
+        }
+
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         // AddComponent<RectTransform>: the object's Transform becomes a RectTransform in place.
