@@ -129,6 +129,10 @@ public static class Scenes
         var managers = Obj("GameManagers").AddComponent<GameManagers>();
         AutoFill(NewCamera(new Vector3(0, 0, -10)).AddComponent<CameraController>());
         Walls(null, -16f, 16f, 40f);
+        NewTeam(null, new Vector3(0, -8));
+        // Each goal lies behind a keeper, in front of the end wall, and is reached before it.
+        Box("EnemyGoal", null, new Vector3(0, 15.1f), new Vector2(5, 0.8f), true).gameObject.AddComponent<EnemyGoal>();
+        Box("PlayerGoal", null, new Vector3(0, -15.1f), new Vector2(5, 0.8f), true).gameObject.AddComponent<EnemyGoal>().side = GoalkeeperBot.TypeGoalkeeper.PLAYER;
         NewKeeper("PlayerKeeper", null, new Vector3(0, -13), GoalkeeperBot.TypeGoalkeeper.PLAYER);
         NewKeeper("EnemyKeeper", null, new Vector3(0, 13), GoalkeeperBot.TypeGoalkeeper.ENEMY);
         // The ball waits on the player's keeper, who passes it up at kick-off.

@@ -225,9 +225,44 @@ public class MatchTests
         Assert.True(Ball.GetVelocity().y > 0);
         Assert.Equal(48f, Get<float>(Play.Find<CameraController>(), "heightSizeFields"));
         Assert.Equal(16.5f, Camera.main.orthographicSize);
+        Play.Do("drag 2");
+        Assert.Equal(2, Play.Find<PlayerTeamController>().transform.localPosition.x);
         Hold(new Vector3(5, 8));
         Play.Do("wait 0.05");
         Assert.Equal(8, Pos("Main Camera").y, 3);
+    }
+
+    // A goal at either end stops the ball and both keepers; a second later the ball is back at kick-off and the keepers move again.
+    [Fact]
+    public void CrazyCupGoalStopsTheKeepersThenTheNextRoundKicksOff()
+    {
+        StartCrazyCup();
+        int playerGoals = 0;
+        CCManager.MatchEvent scored = () => playerGoals++;
+        CCManager.ScoreGoalPlayer += scored;
+        try
+        {
+            foreach (string keeper in new[] { "EnemyKeeper", "PlayerKeeper" })
+            {
+                Hold(new Vector3(Pos(keeper).x > 0 ? -2 : 2, Math.Sign(Pos(keeper).y) * 14.5f));
+                Play.Do("wait 0.5");
+                Assert.Equal(1, playerGoals);
+                Assert.Equal(Vector2.zero, Ball.GetVelocity());
+                Assert.Equal(("Idle", "Idle"), (Playing("PlayerKeeper"), Playing("EnemyKeeper")));
+                (Vector3, Vector3) at = (Pos("PlayerKeeper"), Pos("EnemyKeeper"));
+                Play.Do("wait 0.4");
+                Assert.Equal(at, (Pos("PlayerKeeper"), Pos("EnemyKeeper")));
+                Play.Do("wait 0.2");
+                Assert.InRange(Ball.transform.position.y, -13f, -12f);
+                Assert.True(at.Item1 != Pos("PlayerKeeper") && at.Item2 != Pos("EnemyKeeper"));
+                Play.Do("wait 0.5");
+                Assert.True(Ball.GetVelocity().y > 0);
+            }
+        }
+        finally
+        {
+            CCManager.ScoreGoalPlayer -= scored;
+        }
     }
 
     // Stage 4 plays the second level's ball on the middle field; with the tutorial done the camera eases after the ball.
@@ -312,6 +347,7 @@ public class MatchTests
         StartCrazyCup("Blue");
         Assert.Same(Looks["BlueKeeperBottom"], Anim("PlayerKeeper").Skeleton.Skin);
         Assert.Same(Looks["BlueAltKeeperTop"], Anim("EnemyKeeper").Skeleton.Skin);
+        Assert.NotEmpty(Looks["BlueAltKeeperTop"].Attachments);
     }
 
     // The freeze buff turns the enemy keeper into a wider block that reflects the ball; it thaws when the freeze ends.
@@ -428,7 +464,7 @@ public class MatchTests
         Resources.Register("Sprites/TeamSkins/Bald_head", arm);
         TeamUniform.ChangePlayerSkin("Bald", Anim("Player2"));
         Assert.Equal(new[] { "head" }, Anim("Player2").Skeleton.Skin.Attachments.Keys.Select(k => k.name));
-        TeamUniform.ChangePlayerSkin("Blue", Anim("Player2"));
-        Assert.Empty(Looks["BluePlayer"].Attachments);
+        TeamUniform.ChangePlayerSkin("Plain", Anim("Player2"));
+        Assert.Empty(Looks["PlainPlayer"].Attachments);
     }
 }
