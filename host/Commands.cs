@@ -183,7 +183,8 @@ public static class Commands
             .Select(t => (t.name == "Text" ? t.transform.parent.name : t.name) + ": " + t.text);
         string coins = MainRoot.Instance != null ? MainRoot.Instance.userConfig.softCurrency.ToString() : "-";
         var field = Engine.Objects.Where(go => go.activeInHierarchy && (go.CompareTag("Ball") || go.CompareTag("Player") || go.CompareTag("Zombie")
-            || go.GetComponent<Bomb>() != null || go.GetComponent<FreezeBuff>() != null || go.GetComponent<SpeedUpBuff>() != null || go.GetComponent<PeopleIdle>() != null))
+            || go.GetComponent<GoalkeeperBot>() != null || go.GetComponent<Bomb>() != null || go.GetComponent<FreezeBuff>() != null
+            || go.GetComponent<SpeedUpBuff>() != null || go.GetComponent<PeopleIdle>() != null))
             .Select(go => go.name + " " + Xy(go.transform.position) + (go.GetComponent<Rigidbody2D>() is Rigidbody2D rb ? " v" + Xy(rb.velocity) : "")
                 + (go.GetComponent<SkeletonAnimation>()?.state.GetCurrent(0) is Spine.TrackEntry t ? " " + t.AnimationName : ""));
         return "scene: " + SceneManager.GetActiveScene().name
