@@ -55,6 +55,9 @@ public class ZombieTests : IDisposable
         Engine.Run(seconds);
     }
 
+    // The ball comes up into the zombie from just below it.
+    static void HitFromBelow(EnemyMoveZombie zombie) => Shoot(zombie.transform.position.x, zombie.transform.position.y - 2.3f, 0, 1, 0.05f);
+
     // What the game prints (sound events, ads, share sheet) while action runs.
     static string Printed(Action action)
     {
@@ -219,7 +222,7 @@ public class ZombieTests : IDisposable
     public void BoxKaijuAndRunningZombiesTakeTheirHitsAndWavesRepeatAfterTheLast()
     {
         ZMManager zm = Kickoff();
-        // Wave 1 counts as wave 2, so clearing it brings the last wave, whose second pack holds box zombies.
+        // Wave 1 counts as wave 2, so clearing it brings wave 3, whose second pack holds box zombies.
         zm.currentWaveIndex = 1;
         KillAll();
         Assert.Equal("3", Text("waveText"));
@@ -227,11 +230,11 @@ public class ZombieTests : IDisposable
         EnemyMoveZombie box = Zombies.First(z => z.transform.parent.name == "BoxPack(Clone)");
         Assert.Equal("ZombieWalkBox", Anim(box));
 
-        Shoot(box.transform.position.x, box.transform.position.y - 2.3f, 0, 1, 0.05f);
+        HitFromBelow(box);
         Assert.True(box.life == 1 && box.coll.enabled && Anim(box) == "ZombieDamageBox");
         Engine.Run(0.5f);
         Assert.Equal("ZombieWalk", Anim(box));
-        Shoot(box.transform.position.x, box.transform.position.y - 2.3f, 0, 1, 0.05f);
+        HitFromBelow(box);
         Assert.Equal("ZombieDefeat", Anim(box));
 
         // The last wave: runners, then Kaiju zombies in their own look, with the plain damage clip.
@@ -240,12 +243,12 @@ public class ZombieTests : IDisposable
         Engine.Run(1.6f);
         EnemyMoveZombie runner = Zombies.First(z => z.transform.parent.name == "RunPack(Clone)");
         Assert.Equal("ZombieRun", Anim(runner));
-        Shoot(runner.transform.position.x, runner.transform.position.y - 2.3f, 0, 1, 0.05f);
+        HitFromBelow(runner);
         Assert.Equal("ZombieDefeat", Anim(runner));
         Engine.Run(3f);
         EnemyMoveZombie kaiju = Zombies.First(z => z.transform.parent.name == "KaijuPack(Clone)");
         Assert.NotEmpty(kaiju.anim.Skeleton.Skin.Attachments);
-        Shoot(kaiju.transform.position.x, kaiju.transform.position.y - 2.3f, 0, 1, 0.05f);
+        HitFromBelow(kaiju);
         Assert.True(kaiju.life == 2 && Anim(kaiju) == "ZombieDamage");
         Engine.Run(0.5f);
         Assert.Equal("ZombieWalk", Anim(kaiju));
