@@ -256,8 +256,11 @@ public class BallController : MonoBehaviour
             GameManagers.instance.ballSpeed = 12.3f + GameManagers.instance.ballIncreasedSpeed;
 
             corSpeedTimer = CustomInvoke.Invoke(this, SetDefaultSpeed, 5);
-            // preset must be non-null here; without a matching trail this throws.
-            preset.SetActive(false);
+            // A ball with no matching trail has no preset to hide.
+            if (preset != null)
+            {
+                preset.SetActive(false);
+            }
             preset = presetsBalls.Find(x => x.name == "SpeedUpTrail");
             preset.SetActive(true);
             isSpeedUP = true;
@@ -266,7 +269,8 @@ public class BallController : MonoBehaviour
 
     /// <summary>
     /// Restores the mode's base speed plus ballIncreasedSpeed. CLASSIC and WC have no branch, so
-    /// namePreset stays empty and Find returns null, which makes the SetActive below throw.
+    /// namePreset stays empty and Find returns null, and no trail is shown, as for a ball with no
+    /// matching trail.
     /// </summary>
     public void SetDefaultSpeed() {
         var namePreset = string.Empty;
@@ -283,7 +287,10 @@ public class BallController : MonoBehaviour
 
         preset.SetActive(false);
         preset = presetsBalls.Find(x => x.name == namePreset);
-        preset.SetActive(true);
+        if (preset != null)
+        {
+            preset.SetActive(true);
+        }
         isSpeedUP = false;
     }
 
@@ -331,11 +338,10 @@ public class BallController : MonoBehaviour
             rb.velocity = rb.velocity.normalized * GameManagers.instance.ballSpeed;
         }
 
-        // Past either wall the velocity is inverted every step until the ball is back inside,
-        // which reverses y as well as x.
-        if (transform.position.x < leftWall.transform.position.x || transform.position.x > rightWall.transform.position.x)
+        // Past either wall the x velocity is turned back inward once, until the ball is back inside.
+        if (transform.position.x < leftWall.transform.position.x && rb.velocity.x < 0 || transform.position.x > rightWall.transform.position.x && rb.velocity.x > 0)
         {
-            rb.velocity = -rb.velocity;
+            rb.velocity = new Vector2(-rb.velocity.x, rb.velocity.y);
         }
     }
 

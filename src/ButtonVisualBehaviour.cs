@@ -25,12 +25,12 @@ public class ButtonVisualBehaviour : MonoBehaviour, IPointerUpHandler, IPointerD
 
     private void ButtonUsed()
     {
-        // Only X and Y are given; the Vector2 converts to a Vector3 with Z at 0.
-        rectTransform.localScale = 0.9f * Vector2.one;
+        // Z keeps its full size; only X and Y shrink.
+        rectTransform.localScale = new Vector3(0.9f, 0.9f, 1f);
     }
 
     private void ButtonUnused()
     {
-        rectTransform.localScale = Vector2.one;
+        rectTransform.localScale = Vector3.one;
     }
 }

@@ -56,11 +56,11 @@ public class CameraController : MonoBehaviour
             Camera.main.orthographicSize = (Screen.height * defaultWidth) / Screen.width;
 
             tutorialWall.position = new Vector3(tutorialWall.position.x, -Camera.main.orthographicSize - 0.1f, tutorialWall.position.z);
-
-            // borderCamPos is the field height minus the half-height, so the camera stops before
-            // the field's top edge shows. It is set only on narrow screens.
-            GameManagers.instance.borderCamPos = heightSizeFields - Camera.main.orthographicSize;
         }
+
+        // borderCamPos is the field height minus the half-height, so the camera stops before
+        // the field's top edge shows, on every screen.
+        GameManagers.instance.borderCamPos = heightSizeFields - Camera.main.orthographicSize;
     }
 
     void FixedUpdate()

@@ -254,6 +254,10 @@ public class ChooseTeam : MonoBehaviour
             }
             FillWorldCupTeamsScroll();
             FillCrazyTeamsScroll();
+            // Only the team page shows here, but an ad that unlocks skins also marks ad-priced
+            // balls and fields on their strips.
+            FillBallScroll();
+            FillFieldScroll();
             
             pages = new List<ChooseTeamPage>
             { 
@@ -300,6 +304,9 @@ public class ChooseTeam : MonoBehaviour
             confirmPage.SetActive(false);
             ballNameTXT.text = ServiceXML.Instance.balls[currentBallIndex].name;
             randomBtn.GetComponentInChildren<TextMeshProUGUI>().text = RandomPurchasePrice["ball"].ToString();
+            // The confirm sprite and price badges still show the team page's state until the
+            // current ball's are applied.
+            OnBallScrollValueChanged(new Vector2((currentBallIndex + 0.5f) * scrollValuePerBall, 0));
 
             homeBtn.gameObject.SetActive(true);
             randomBtn.gameObject.SetActive(true);
@@ -321,6 +328,7 @@ public class ChooseTeam : MonoBehaviour
             confirmPage.SetActive(false);
             fieldNameTXT.text = ServiceXML.Instance.fields[currentFieldIndex].name;
             randomBtn.GetComponentInChildren<TextMeshProUGUI>().text = RandomPurchasePrice["field"].ToString();
+            OnFieldScrollValueChanged(new Vector2((currentFieldIndex + 0.5f) * scrollValuePerField, 0));
 
             homeBtn.gameObject.SetActive(true);
             randomBtn.gameObject.SetActive(true);

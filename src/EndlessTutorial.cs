@@ -153,6 +153,7 @@ public class EndlessTutorial : MonoBehaviour
     private void CloseMoveForwardAnimation()
     {
         okBTN.onClick.RemoveAllListeners();
+        okBTN.gameObject.SetActive(false);
         StartCoroutine(CloseAnimations());
     }
 

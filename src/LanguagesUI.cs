@@ -64,7 +64,9 @@ public class LanguagesUI : MonoBehaviour
         // and the Menu scene is reloaded so every screen picks up the new language.
         if (selectedLanguage == LeanLocalization.CurrentLanguage)
         {
+            // ClosePanel posts the click sound itself.
             ClosePanel();
+            return;
         }
         else
         {

@@ -40,10 +40,14 @@ public class ScrollSnapHelper : MonoBehaviour, IEndDragHandler
         float snapPos = index * snapWidth;
 
         // Positions are negative as the strip moves left; clamping stops past the last child, e.g.
-        // 5 children of 200 cap at -800. No clamp exists on the positive side.
+        // 5 children of 200 cap at -800, and before the first child at 0.
         if (snapPos < -1*snapWidth*(transform.childCount-1))
         {
             snapPos = -1* snapWidth*(transform.childCount-1);
+        }
+        if (snapPos > 0)
+        {
+            snapPos = 0;
         }
 
         CSRectTransform.SetAnchoredX(rectTransform, snapPos);

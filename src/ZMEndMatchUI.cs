@@ -109,6 +109,8 @@ public class ZMEndMatchUI : MonoBehaviour
 
     private void SetTimer()
     {
+        // A countdown still running is stopped first, so its OnComplete cannot hide the panel early.
+        adSlider.DOKill();
         adSlider.value = adSlider.maxValue;
         // SetUpdate(true) runs the countdown on unscaled time, so it still drains when
         // Time.timeScale is zero during the end screen.
@@ -207,7 +209,7 @@ public class ZMEndMatchUI : MonoBehaviour
         // Disables only the component for a second, so the button stays visible but cannot be
         // pressed twice.
         startNewButton.enabled = false;
-        yield return new WaitForSeconds(1.0f);
+        yield return new WaitForSecondsRealtime(1.0f);
         startNewButton.enabled = true;
     }
 
@@ -315,6 +317,12 @@ public class ZMEndMatchUI : MonoBehaviour
         // yet in the frame buffer.
         yield return new WaitForEndOfFrame();
 
+        // The previous match's capture is released before a new one is made.
+        if (screenshot != null)
+        {
+            Destroy(screenshot);
+            Destroy(sharePreviewSprite);
+        }
         screenshot = new Texture2D(Screen.width, Screen.width, TextureFormat.RGB24, false);
         // Captures a centred square of side Screen.width; e.g. 1080x1920 reads rows 420..1499, so
         // the capture assumes a portrait screen taller than it is wide.

@@ -2,6 +2,7 @@ using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -60,6 +61,8 @@ public class ZMManager : MonoBehaviour
 
     private List<Vector3> buffPoints;
     private List<Vector3> freeBuffPoints;
+    private Coroutine spawnWave;
+    private Coroutine spawnBuffs;
 
     public CameraController cameraController;
     public ZMCameraController zmCameraController;
@@ -114,7 +117,7 @@ public class ZMManager : MonoBehaviour
             BallController.namePlayer = string.Empty;
             // Unfreezes time before SpawnWave, whose scaled pack delays would otherwise stall.
             Time.timeScale = 1;
-            StartCoroutine(SpawnWave());
+            spawnWave = StartCoroutine(SpawnWave());
         }));
     }
     /// <summary>
@@ -133,8 +136,8 @@ public class ZMManager : MonoBehaviour
                 buffPoints.Add(temp);
             }
         }
-        // Points are removed from the free list as buffs spawn and come back only here (Start and
-        // Restart), so at most 441 buffs can be placed in one run.
+        // Points are removed from the free list as buffs spawn; SpawnBuff frees again those whose buff
+        // is gone.
         freeBuffPoints.AddRange(buffPoints);
     }
     void OnEnable()
@@ -195,7 +198,7 @@ public class ZMManager : MonoBehaviour
     private IEnumerator SpawnWave() 
     {
         // Спавнить баффы
-        StartCoroutine(SpawnBuffs());
+        spawnBuffs = StartCoroutine(SpawnBuffs());
 
         totalWaveZombies = 0;
 
@@ -226,7 +229,9 @@ public class ZMManager : MonoBehaviour
     }
     private void SpawnBuff() 
     {
-        // Picks a random free grid point and removes it so two buffs never share a spot.
+        // Picks a random grid point that no buff on the field holds and removes it so two buffs
+        // never share a spot.
+        freeBuffPoints = buffPoints.FindAll(p => !buffContainer.transform.Cast<Transform>().Any(b => b.position.Equals(p)));
         var buffPoint = freeBuffPoints[Random.Range(0, freeBuffPoints.Count)];
         freeBuffPoints.Remove(buffPoint);
         Instantiate(buffPrefabs[Random.Range(0, buffPrefabs.Count)], buffPoint, Quaternion.identity, buffContainer.transform);
@@ -280,7 +285,10 @@ public class ZMManager : MonoBehaviour
             {
                 Destroy(z.gameObject);
             }
-            StartCoroutine(SpawnWave());
+            // The ended wave's packs and buffs still due are dropped before the next wave spawns.
+            StopCoroutine(spawnWave);
+            StopCoroutine(spawnBuffs);
+            spawnWave = StartCoroutine(SpawnWave());
         }
     }
     /// <summary>

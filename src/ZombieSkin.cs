@@ -219,10 +219,10 @@ public class ZombieSkin
         }
 
         // Box i takes boxSprites[i-1], so slot box1 takes the first found sprite, box2 the second,
-        // and so on, up to box10.
+        // and so on, one slot per found sprite.
         if (boxSprites.Count > 0)
         {
-            for (int i = 1; i <= 10; i++ )
+            for (int i = 1; i <= boxSprites.Count; i++ )
             {
                 int slotIndex = skeleton.FindSlotIndex("box" + i);
                 Attachment original = coreSkin.GetAttachment(slotIndex, "box" + i);
@@ -265,7 +265,7 @@ public class ZombieSkin
     }
 
     /// <summary>
-    /// Releases the base part, ground and box sprites for this team's zombie.
+    /// Releases the base part, ground, face and box sprites for this team's zombie.
     /// </summary>
     static void UnloadTeamSkins(string team)
     {
@@ -281,6 +281,10 @@ public class ZombieSkin
         ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_tail");
         ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_groundFG");
         ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_groundBG");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_headDead");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_headScream");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_eyeBrow");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_eyeBrow2");
 
         for (int i = 1; i <= 10; i++) 
         {

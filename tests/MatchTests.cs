@@ -229,6 +229,10 @@ public class MatchTests
         Hold(new Vector3(5, 8));
         Play.Do("wait 0.05");
         Assert.Contains("\ncamera: (0.0, 8.0) size 16.5\n", Play.Do("show"));
+        // On this wide screen too the camera follows up to the field height less its half-height (48 - 16.5).
+        Hold(new Vector3(5, 31));
+        Play.Do("wait 0.05");
+        Assert.Contains("\ncamera: (0.0, 31.0) size 16.5\n", Play.Do("show"));
     }
 
     // A goal at either end stops the ball and both keepers; a second later the ball is back at kick-off and the keepers move again.

@@ -294,6 +294,19 @@ public class MenuTests
         Assert.True(C.purchasedBalls.Contains("IceBall") && Colored("ball", "IceBall"));
         Assert.DoesNotContain("NightField", C.purchasedFields);
         Assert.Equal(300, C.softCurrency);
+
+        // The Crazy Cup menu shows only teams, yet the same ads buy the ball as well.
+        C.purchasedTeams.Remove("Yellow");
+        C.purchasedBalls.Remove("IceBall");
+        C.customizationAdsWatched = 0;
+        Preloader.Instance.LoadNewScene("CrazyCupMenu");
+        Engine.Run(0.1f);
+        Play.Do("scroll teamWCPreviewScroll 0.65");
+        for (int i = 0; i < 3; i++)
+        {
+            Play.Do("click confirmChoiceBTN");
+        }
+        Assert.True(C.purchasedTeams.Contains("Yellow") && C.purchasedBalls.Contains("IceBall") && Colored("team", "Yellow"));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -216,6 +217,17 @@ public class ZombieTests : IDisposable
         Assert.Equal(0, Play.Named("EnemyContainer").transform.childCount);
         Engine.Run(1f);
         Assert.Equal(3, Zombies.Length);
+
+        // Wave 2's first pack is cleared before its second is due: the wave ends, and only wave 3's packs come.
+        foreach (EnemyMoveZombie zombie in Zombies)
+        {
+            UnityEngine.Object.Destroy(zombie.gameObject);
+        }
+        Engine.Run(0.1f);
+        ZMManager.zombieDied();
+        Assert.Equal("3", Text("waveText"));
+        Engine.Run(4f);
+        Assert.Equal(new[] { "Pack2(Clone)" }, Play.Named("EnemyContainer").transform.Cast<Transform>().Select(p => p.name));
     }
 
     [Fact]
@@ -345,6 +357,17 @@ public class ZombieTests : IDisposable
         Assert.False(Ball.IsSpeedUp());
         Assert.False(Trail("SpeedUpTrail"));
         Assert.True(Trail("ClassicTrail"));
+
+        // A ball with no trail of its own speeds up and slows down all the same.
+        Play.Named("ClassicTrail").SetActive(false);
+        ((List<GameObject>)Wiring.Get(Ball, "presetsBalls")).RemoveAll(t => t.name == "ClassicTrail");
+        Ball.SetTrailPreset();
+        UnityEngine.Object.Instantiate(prefab, new Vector3(4.5f, -15f), Quaternion.identity, Play.Named("BuffContainer").transform);
+        Shoot(4.5f, -15f, 0, 1, 0.05f);
+        Assert.True(Ball.IsSpeedUp() && Trail("SpeedUpTrail"));
+        Engine.Run(5f);
+        Assert.False(Ball.IsSpeedUp() || Trail("SpeedUpTrail"));
+        Assert.Equal(12.5f, GameManagers.instance.ballSpeed);
     }
 
     [Fact]
@@ -534,5 +557,12 @@ public class ZombieTests : IDisposable
 
         Assert.NotEmpty(Assert.Single(All<SkeletonAnimation>().Where(a => a.CompareTag("Player")).Select(a => a.Skeleton.Skin).Distinct()).Attachments);
         Assert.True(TeamUniform.CheckIfPooled(Play.Config.currentPlayerTeam + "Player"));
+
+        // A look with one box sprite and none of the other parts fills the one box slot.
+        Resources.Register("Sprites/ZombieSkins/OneBox_box1", arm);
+        var oneBox = new GameObject("OneBox").AddComponent<SkeletonAnimation>();
+        ZombieSkin.ChangeZombieSkin("OneBox", oneBox);
+        Assert.True(ZombieSkin.CheckIfPooled("OneBox"));
+        Assert.Equal("Repacked skin", oneBox.Skeleton.Skin.Name);
     }
 }
