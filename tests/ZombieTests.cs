@@ -359,7 +359,6 @@ public class ZombieTests : IDisposable
         Assert.True(Trail("ClassicTrail"));
 
         // A ball with no trail of its own speeds up and slows down all the same.
-        Play.Named("ClassicTrail").SetActive(false);
         ((List<GameObject>)Wiring.Get(Ball, "presetsBalls")).RemoveAll(t => t.name == "ClassicTrail");
         Ball.SetTrailPreset();
         UnityEngine.Object.Instantiate(prefab, new Vector3(4.5f, -15f), Quaternion.identity, Play.Named("BuffContainer").transform);
