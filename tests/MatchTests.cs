@@ -86,25 +86,15 @@ public class MatchTests
         RunTutorialToKickOff();
         Ball.transform.position = new Vector3(0, 6);
         Ball.SetVelocity(Vector2.up);
-        string logs = Logs(() => Play.Do("wait 0.3"));
-        Assert.Contains("goal_tutorial", logs);
+        // The goal stops the ball, so it cannot come back and score again: one pop-up and one log.
+        string logs = Logs(() => Play.Do("wait 10"));
+        Assert.Single(logs.Split('\n'), l => l.Contains("Firebase") && l.Contains("goal_tutorial"));
+        Assert.Equal(Vector2.zero, Ball.GetVelocity());
         Assert.True(Play.Named("PopUp").activeSelf);
         Assert.Contains("text: Tutorial completed", Play.Do("show"));
         Assert.Equal(1, PlayerPrefs.GetInt("tutor"));
         Play.Do("click okBtn");
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-    }
-
-    // The ball went on after the tutorial's goal, came back and scored again: a second pop-up and log.
-    [Fact]
-    public void TutorialGoalCountsOnce()
-    {
-        RunTutorialToKickOff();
-        Ball.transform.position = new Vector3(0, 6);
-        Ball.SetVelocity(Vector2.up);
-        string logs = Logs(() => Play.Do("wait 10"));
-        Assert.Single(logs.Split('\n'), l => l.Contains("Firebase") && l.Contains("goal_tutorial"));
-        Assert.Equal(Vector2.zero, Ball.GetVelocity());
     }
 
     static SkeletonAnimation Anim(string name) => Play.Named(name).GetComponent<SkeletonAnimation>();
