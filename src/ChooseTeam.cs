@@ -1415,7 +1415,7 @@ public class ChooseTeam : MonoBehaviour
 
     IEnumerator RandomPurchaseCoroutine(Sprite prizeSprite, List<Sprite> candidateSprites, string section, string prizeId)
     {
-        ((UnityEngine.Behaviour)randomBtn).enabled = false;
+        randomBtn.enabled = false;
         randomPurchasePanel.SetActive(true);
 
         float t0 = 0.005f; //start
@@ -1574,7 +1574,7 @@ public class ChooseTeam : MonoBehaviour
         // This wait is fixed and starts right after the prize tween begins. randomBtn is disabled
         // only for this window.
         yield return new WaitForSeconds(2f);
-        ((UnityEngine.Behaviour)randomBtn).enabled = true;
+        randomBtn.enabled = true;
         randomPurchasePanel.SetActive(false); 
     }
 

@@ -27,7 +27,7 @@ public class CrazyModeLevelSelection : MonoBehaviour
     [SerializeField] GameObject rateUsPanel;
     [SerializeField] GameObject popUpPanel;
 
-    [HeaderAttribute("Field Background")]
+    [Header("Field Background")]
     [SerializeField] Image backgroundImage;
     [SerializeField] List<Sprite> fieldSprites = new List<Sprite>();
 

@@ -219,9 +219,9 @@ public class GoalkeeperBot : Bot {
         if (Vector2.Distance(GameManagers.instance.ball.transform.position, transform.position) > distanceDetection) {
             if (isRight) {
                 if (this.type == TypeGoalkeeper.PLAYER) {
-                    transform.position = Vector2.MoveTowards((Vector2) transform.position, Pos2, Time.deltaTime * GameManagers.instance.goalkeeperSpeed);
+                    transform.position = Vector2.MoveTowards(transform.position, Pos2, Time.deltaTime * GameManagers.instance.goalkeeperSpeed);
                 } else {
-                    transform.position = Vector2.MoveTowards((Vector2) transform.position, Pos2, Time.deltaTime * GameManagers.instance.goalkeeperEnemySpeed);
+                    transform.position = Vector2.MoveTowards(transform.position, Pos2, Time.deltaTime * GameManagers.instance.goalkeeperEnemySpeed);
                 }
 
                 transform.SetLocalScaleX(scaleBot);
@@ -233,9 +233,9 @@ public class GoalkeeperBot : Bot {
                 }
             } else {
                 if (this.type == TypeGoalkeeper.PLAYER) {
-                    transform.position = Vector2.MoveTowards((Vector2) transform.position, Pos1, Time.deltaTime * GameManagers.instance.goalkeeperSpeed);
+                    transform.position = Vector2.MoveTowards(transform.position, Pos1, Time.deltaTime * GameManagers.instance.goalkeeperSpeed);
                 } else {
-                    transform.position = Vector2.MoveTowards((Vector2) transform.position, Pos1, Time.deltaTime * GameManagers.instance.goalkeeperEnemySpeed);
+                    transform.position = Vector2.MoveTowards(transform.position, Pos1, Time.deltaTime * GameManagers.instance.goalkeeperEnemySpeed);
                 }
 
                 transform.SetLocalScaleX(-scaleBot);
@@ -253,11 +253,11 @@ public class GoalkeeperBot : Bot {
             }
 
             if (this.type == TypeGoalkeeper.PLAYER) {
-                transform.position = Vector2.MoveTowards((Vector2) transform.position,
+                transform.position = Vector2.MoveTowards(transform.position,
                     new Vector2(GameManagers.instance.ball.transform.position.x, transform.position.y),
                     Time.deltaTime * GameManagers.instance.goalkeeperSpeed);
             } else {
-                transform.position = Vector2.MoveTowards((Vector2) transform.position,
+                transform.position = Vector2.MoveTowards(transform.position,
                     new Vector2(GameManagers.instance.ball.transform.position.x, transform.position.y),
                     Time.deltaTime * GameManagers.instance.goalkeeperEnemySpeed);
             }
