@@ -219,18 +219,15 @@ public class ChooseTeam : MonoBehaviour
             // confirm page always has an id to look up.
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)
             {
-                var t = MainRoot.Instance.userConfig.currentPlayerTeam;
-                MainRoot.Instance.userConfig.wcPlayerTeamId = t;
+                MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
             }
             if (MainRoot.Instance.userConfig.currentFieldWC == null)
             {
-                var t = MainRoot.Instance.userConfig.currentField;
-                MainRoot.Instance.userConfig.currentFieldWC = t;
+                MainRoot.Instance.userConfig.currentFieldWC = MainRoot.Instance.userConfig.currentField;
             }
             if (MainRoot.Instance.userConfig.currentBallWC == null)
             {
-                var t = MainRoot.Instance.userConfig.currentBall;
-                MainRoot.Instance.userConfig.currentBallWC = t;
+                MainRoot.Instance.userConfig.currentBallWC = MainRoot.Instance.userConfig.currentBall;
             }
 
             FillWorldCupTeamsScroll();
@@ -249,8 +246,7 @@ public class ChooseTeam : MonoBehaviour
         {
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)
             {
-                var t = MainRoot.Instance.userConfig.currentPlayerTeam;
-                MainRoot.Instance.userConfig.wcPlayerTeamId = t;
+                MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
             }
             FillWorldCupTeamsScroll();
             FillCrazyTeamsScroll();

@@ -82,10 +82,8 @@ public class LanguagesUI : MonoBehaviour
     /// </summary>
     private void HighlightSelected()
     {
-        Color enabled = new Color();
-        Color disabled = new Color();
-        enabled = Color.white;
-        disabled = new Color(1, 1, 1, 0.5f);
+        Color enabled = Color.white;
+        Color disabled = new Color(1, 1, 1, 0.5f);
 
         foreach (Transform item in languageButtons)
         {

@@ -174,8 +174,7 @@ public class MainMenu : MonoBehaviour
             // Team is taken from the current garage selection only when none is stored yet.
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)                                              //записываем команду игрока в завсимости от сэлекта ее в гараже.
             {
-                string id = MainRoot.Instance.userConfig.currentPlayerTeam;
-                MainRoot.Instance.userConfig.wcPlayerTeamId = id;
+                MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
             }
             MainRoot.Instance.userConfig.wcStage = 0;
 
@@ -218,8 +217,7 @@ public class MainMenu : MonoBehaviour
             {
                 if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)                                      
                 {
-                    string id = MainRoot.Instance.userConfig.currentPlayerTeam;
-                    MainRoot.Instance.userConfig.wcPlayerTeamId = id;
+                    MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
                     Debug.Log(MainRoot.Instance.userConfig.wcPlayerTeamId);
                 }
                 MainRoot.Instance.userConfig.isWorldCupInProgress = false;
@@ -241,8 +239,7 @@ public class MainMenu : MonoBehaviour
         {
             if (MainRoot.Instance.userConfig.wcPlayerTeamId == null)                                 
             {
-                string id = MainRoot.Instance.userConfig.currentPlayerTeam;
-                MainRoot.Instance.userConfig.wcPlayerTeamId = id;
+                MainRoot.Instance.userConfig.wcPlayerTeamId = MainRoot.Instance.userConfig.currentPlayerTeam;
                 Debug.Log(MainRoot.Instance.userConfig.wcPlayerTeamId);
             }
             // No progress exists in this branch, so only the stage and flags are reset, not the

@@ -132,8 +132,7 @@ public class ZMManager : MonoBehaviour
         {
             for (int j = 0; j < 49; j++) 
             {
-                var temp = new Vector3(-6 + 1.5f * i, -36 + 1.5f * j, 0);
-                buffPoints.Add(temp);
+                buffPoints.Add(new Vector3(-6 + 1.5f * i, -36 + 1.5f * j, 0));
             }
         }
         // Points are removed from the free list as buffs spawn; SpawnBuff frees again those whose buff
@@ -239,7 +238,7 @@ public class ZMManager : MonoBehaviour
     // Создать врагов на поле
     private void BotsSpawn()
     {
-        var enemy = Instantiate(prefabEnemy[Random.Range(0, prefabEnemy.Count)], new Vector2(Random.Range(-5, 5), 33f), Quaternion.identity);
+        Instantiate(prefabEnemy[Random.Range(0, prefabEnemy.Count)], new Vector2(Random.Range(-5, 5), 33f), Quaternion.identity);
 
         
     }
