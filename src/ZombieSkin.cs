@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Builds one zombie skin per team from named zombie sprites and caches it statically. Unlike team
+/// Builds one zombie skin per name from named zombie sprites and caches it statically. Unlike team
 /// looks, sources are released right after the first build.
 /// </summary>
 public class ZombieSkin
@@ -13,53 +13,53 @@ public class ZombieSkin
     public ZombieSkin() { }
     static Dictionary<string, Skin> zombieSkins = new Dictionary<string, Skin>();
     /// <summary>
-    /// Keys here are the bare team name, because each team has only one zombie look.
+    /// Keys here are the bare skin name, because each skin has only one zombie look.
     /// </summary>
-    public static bool CheckIfPooled(string team)
+    public static bool CheckIfPooled(string skinName)
     {
-        return zombieSkins.ContainsKey(team);
+        return zombieSkins.ContainsKey(skinName);
     }
 
-    public static void ChangeZombieSkin(string team, SkeletonAnimation skeletonAnimation)
+    public static void ChangeZombieSkin(string skinName, SkeletonAnimation skeletonAnimation)
     {
-        Sprite armSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_arm");
-        Sprite eyeSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_eye");
-        Sprite headSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_head");
-        Sprite kickLfSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_kickLf");
-        Sprite kickRtSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_kickRt");
-        Sprite legsSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_legs");
-        Sprite stepLfSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_stepLf");
-        Sprite stepRtSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_stepRt");
-        Sprite torsoSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_torso");
-        Sprite tailSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_tail");
-        Sprite groundFGSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_groundFG");
-        Sprite groundBGSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_groundBG");
-        Sprite headDeadSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_headDead");
-        Sprite headScreamSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_headScream");
-        Sprite eyeBrowSprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_eyeBrow");
-        Sprite eyeBrow2Sprite = ServiceSprites.Instance.GetZombieSkinByName(team + "_eyeBrow2");
+        Sprite armSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_arm");
+        Sprite eyeSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_eye");
+        Sprite headSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_head");
+        Sprite kickLfSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_kickLf");
+        Sprite kickRtSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_kickRt");
+        Sprite legsSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_legs");
+        Sprite stepLfSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_stepLf");
+        Sprite stepRtSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_stepRt");
+        Sprite torsoSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_torso");
+        Sprite tailSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_tail");
+        Sprite groundFGSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_groundFG");
+        Sprite groundBGSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_groundBG");
+        Sprite headDeadSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_headDead");
+        Sprite headScreamSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_headScream");
+        Sprite eyeBrowSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_eyeBrow");
+        Sprite eyeBrow2Sprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_eyeBrow2");
         
         // Box sprites are looked up as _box1 to _box10, and any that are not found are skipped.
         // The list therefore holds only the sprites found, in order, with no gaps.
         List<Sprite> boxSprites = new List<Sprite>();
         for (int i = 1; i <= 10; i++)
         {
-            Sprite temp = ServiceSprites.Instance.GetZombieSkinByName(team + "_box" + i);
+            Sprite boxSprite = ServiceSprites.Instance.GetZombieSkinByName(skinName + "_box" + i);
             
-            if (temp != null)
+            if (boxSprite != null)
             {
-                boxSprites.Add(temp);
+                boxSprites.Add(boxSprite);
             }
         }
 
         // Note the argument order here: groundBG comes before groundFG, the reverse of how they
         // are fetched above.
-        UpdateRuntimeSkin(team, skeletonAnimation, armSprite, eyeSprite, headSprite, kickLfSprite, kickRtSprite, 
+        UpdateRuntimeSkin(skinName, skeletonAnimation, armSprite, eyeSprite, headSprite, kickLfSprite, kickRtSprite, 
             legsSprite, stepLfSprite, stepRtSprite, torsoSprite, tailSprite, groundBGSprite, groundFGSprite, 
             headDeadSprite, headScreamSprite, eyeBrowSprite, eyeBrow2Sprite, boxSprites);
     }
 
-    static void UpdateRuntimeSkin(string team, SkeletonAnimation skeletonAnimation, Sprite arm, Sprite eye, Sprite head, 
+    static void UpdateRuntimeSkin(string skinName, SkeletonAnimation skeletonAnimation, Sprite arm, Sprite eye, Sprite head, 
         Sprite kickLf, Sprite kickRt, Sprite legs, Sprite stepLf, Sprite stepRt, Sprite torso, Sprite tail, 
         Sprite groundBG, Sprite groundFG, Sprite headDead, Sprite headScream, Sprite eyeBrow, Sprite eyeBrow2, List<Sprite> boxSprites)
     {
@@ -67,9 +67,9 @@ public class ZombieSkin
         var skeleton = skeletonAnimation.skeleton;
         // A cache hit reuses the packed skin and returns before the sprites are touched or
         // unloaded again.
-        if (zombieSkins.ContainsKey(team))
+        if (zombieSkins.ContainsKey(skinName))
         {
-            skeletonAnimation.Skeleton.Skin = zombieSkins[team];
+            skeletonAnimation.Skeleton.Skin = zombieSkins[skinName];
             skeleton.SetSlotsToSetupPose();
             skeletonAnimation.AnimationState.Apply(skeletonAnimation.Skeleton);
             return;
@@ -242,16 +242,16 @@ public class ZombieSkin
             // finalSkin is kept and cached.
             resultSkin.Clear();
             skeletonAnimation.Skeleton.Skin = finalSkin;
-            // Add throws on a duplicate team. The early return above keeps each team from being
-            // added twice.
-            zombieSkins.Add(team, finalSkin);
+            // Add throws on a duplicate skin name. The early return above keeps each name from
+            // being added twice.
+            zombieSkins.Add(skinName, finalSkin);
         }
         else
         {
-            // With no sprites found, an empty skin is still cached, so later calls for this team
+            // With no sprites found, an empty skin is still cached, so later calls for this skin
             // reuse it.
             skeletonAnimation.Skeleton.Skin = resultSkin;
-            zombieSkins.Add(team, resultSkin);
+            zombieSkins.Add(skinName, resultSkin);
         }
 
         // Slots are reset and the current animation is reapplied so the new attachments show at
@@ -261,34 +261,34 @@ public class ZombieSkin
 
         // Sources are released right after the first build, because the cached skin is used for
         // every later call.
-        UnloadTeamSkins(team);
+        UnloadZombieSkins(skinName);
     }
 
     /// <summary>
-    /// Releases the base part, ground, face and box sprites for this team's zombie.
+    /// Releases the base part, ground, face and box sprites for this zombie skin.
     /// </summary>
-    static void UnloadTeamSkins(string team)
+    static void UnloadZombieSkins(string skinName)
     {
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_arm");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_eye");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_head");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_kickLf");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_kickRt");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_legs");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_stepLf");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_stepRt");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_torso");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_tail");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_groundFG");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_groundBG");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_headDead");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_headScream");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_eyeBrow");
-        ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_eyeBrow2");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_arm");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_eye");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_head");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_kickLf");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_kickRt");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_legs");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_stepLf");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_stepRt");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_torso");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_tail");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_groundFG");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_groundBG");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_headDead");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_headScream");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_eyeBrow");
+        ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_eyeBrow2");
 
         for (int i = 1; i <= 10; i++) 
         {
-            ServiceSprites.Instance.UnloadZombieSkinSprite(team + "_box" + i);
+            ServiceSprites.Instance.UnloadZombieSkinSprite(skinName + "_box" + i);
         }
     }
 }
