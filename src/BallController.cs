@@ -17,7 +17,7 @@ public class BallController : MonoBehaviour
 
     public static string namePlayer;
 
-    string tag;
+    string tagPlayer;
 
     Coroutine corSpeedTimer;
 
@@ -359,7 +359,7 @@ public class BallController : MonoBehaviour
         // come from a collider with a parent whose name differs from the last toucher and whose
         // tag differs from the last toucher's tag. This stops one player's several colliders from
         // bouncing the ball twice in a row.
-        if (other.transform.parent != null && namePlayer != other.transform.parent.name && other.transform.parent.tag != tag || namePlayer == string.Empty
+        if (other.transform.parent != null && namePlayer != other.transform.parent.name && other.transform.parent.tag != tagPlayer || namePlayer == string.Empty
             )
         {
             // While the ball counts as an enemy ball, body hits are ignored, but the last toucher
@@ -393,12 +393,12 @@ public class BallController : MonoBehaviour
         // non-player ones, so any collider touched in between resets the repeat guard.
         if (other.transform.parent != null)
         {
-            tag = other.transform.parent.tag;
+            tagPlayer = other.transform.parent.tag;
             namePlayer = other.transform.parent.name;
         }
         else
         {
-            tag = other.tag;
+            tagPlayer = other.tag;
             namePlayer = other.name;
         }
     }

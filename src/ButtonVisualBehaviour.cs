@@ -15,21 +15,21 @@ public class ButtonVisualBehaviour : MonoBehaviour, IPointerUpHandler, IPointerD
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        ButtonUnused();
+        ButtonReleased();
     }
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        ButtonUsed();
+        ButtonPressed();
     }
 
-    private void ButtonUsed()
+    private void ButtonPressed()
     {
         // Z keeps its full size; only X and Y shrink.
         rectTransform.localScale = new Vector3(0.9f, 0.9f, 1f);
     }
 
-    private void ButtonUnused()
+    private void ButtonReleased()
     {
         rectTransform.localScale = Vector3.one;
     }

@@ -13,7 +13,7 @@ public class CameraController : MonoBehaviour
     [SerializeField]
     Transform tutorialWall;
 
-    bool isTrigger = true;
+    bool isStopped = true;
 
     public delegate void SwitchModeCamera(bool isMove);
     public static event SwitchModeCamera SwitchModeCam;
@@ -32,16 +32,16 @@ public class CameraController : MonoBehaviour
         else if (MainRoot.Instance.gameMode == GAMEMODE.CRAZY)
         {
             // CRAZY field heights repeat every three stages: stage 4 gives 4 % 3 = 1, so 67.
-            int value = MainRoot.Instance.userConfig.levelStage % 3;
-            if (value == 0)
+            int stageInLevel = MainRoot.Instance.userConfig.levelStage % 3;
+            if (stageInLevel == 0)
             {
                 heightSizeFields = 48;
             }
-            if (value == 1)
+            if (stageInLevel == 1)
             {
                 heightSizeFields = 67;
             }
-            if (value == 2)
+            if (stageInLevel == 2)
             {
                 heightSizeFields = 86;
             }
@@ -69,9 +69,9 @@ public class CameraController : MonoBehaviour
         // transition, so listeners get one call per switch.
         if (Mathf.Abs(lastPosition - transform.position.y) < 0.01f)
         {
-            if (!isTrigger)
+            if (!isStopped)
             {
-                isTrigger = true;
+                isStopped = true;
                 isMovingCamera = false;
 
                 SwitchModeCam?.Invoke(false);
@@ -79,9 +79,9 @@ public class CameraController : MonoBehaviour
         }
         else
         {
-            if (isTrigger)
+            if (isStopped)
             {
-                isTrigger = false;
+                isStopped = false;
                 isMovingCamera = true;
 
                 SwitchModeCam?.Invoke(true);

@@ -82,20 +82,20 @@ public class LanguagesUI : MonoBehaviour
     /// </summary>
     private void HighlightSelected()
     {
-        Color enabled = Color.white;
-        Color disabled = new Color(1, 1, 1, 0.5f);
+        Color selectedColor = Color.white;
+        Color unselectedColor = new Color(1, 1, 1, 0.5f);
 
         foreach (Transform item in languageButtons)
         {
             if (item.name == selectedLanguage)
             {
-                item.GetComponent<Image>().color = enabled;
-                item.GetComponentInChildren<TextMeshProUGUI>().color = enabled;
+                item.GetComponent<Image>().color = selectedColor;
+                item.GetComponentInChildren<TextMeshProUGUI>().color = selectedColor;
             }
             else
             {
-                item.GetComponent<Image>().color = disabled;
-                item.GetComponentInChildren<TextMeshProUGUI>().color = disabled;
+                item.GetComponent<Image>().color = unselectedColor;
+                item.GetComponentInChildren<TextMeshProUGUI>().color = unselectedColor;
             }
         }
         AkSoundEngine.PostEvent("ButtonUI", this.gameObject);
