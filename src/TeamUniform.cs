@@ -10,7 +10,6 @@ using UnityEngine;
 /// </summary>
 public class TeamUniform
 {
-    public TeamUniform() { }
     static Dictionary<string, Skin> teamSkins = new Dictionary<string, Skin>();
     static Dictionary<string, int> teamLoadInfo = new Dictionary<string, int>();
     /// <summary>

@@ -10,7 +10,6 @@ using UnityEngine;
 /// </summary>
 public class ZombieSkin
 {
-    public ZombieSkin() { }
     static Dictionary<string, Skin> zombieSkins = new Dictionary<string, Skin>();
     /// <summary>
     /// Keys here are the bare skin name, because each skin has only one zombie look.
